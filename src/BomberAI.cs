@@ -172,7 +172,7 @@ public class BomberAI : MonoBehaviour
         }
 
         // Patrol speed is a fixed 3 units per second, independent of moveSpeed.
-        CommandPattern.MoveCommand cmd = new CommandPattern.CharacterMoveComand(rb, this.gameObject.transform, targetDir * 3 * Time.fixedDeltaTime);
+        CommandPattern.Command cmd = new CommandPattern.CharacterMoveComand(rb, this.gameObject.transform, targetDir * 3 * Time.fixedDeltaTime);
         cmd.Execute();
     }
 

@@ -4,6 +4,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using CommandPattern;
+using GameUtils;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Player input and movement. Input callbacks set flags, and FixedUpdate turns them into queued
@@ -272,10 +274,18 @@ public class CharacterMovement : MonoBehaviour, Controls.IPlayerActions
 
     public void OnRestart(InputAction.CallbackContext context)
     {
+        if (context.performed)
+            SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
 
     public void OnParry(InputAction.CallbackContext context)
     {
+        if (context.performed)
+        {
+            Parry p = this.gameObject.GetComponentInChildren<Parry>();
+            isParrying = true;
+            p.isParrying = true;
+        }
     }
 
     /// <summary>

@@ -25,7 +25,7 @@ public class EnemyShoot : MonoBehaviour
         if (attackCountdown >= attackTime && playerTransform != null)
         {
             Vector2 direction = (playerTransform.position - transform.position).normalized;
-            ICommand shootCommand = new ShootCommand(transform, direction, 8f, projectile, gameObject.tag);
+            Command shootCommand = new ShootCommand(transform, direction, 8f, projectile, gameObject.tag);
             shootCommand.Execute();
             attackCountdown = 0f;
         }

@@ -7,7 +7,7 @@ public class EnemySpawner : MonoBehaviour
     public GameObject Enemy;
     public Transform playerTransform;
 
-    private int[,] gridArr;
+    private GridState[,] gridArr;
 
     // Start is called before the first frame update
     void Start()
@@ -16,13 +16,12 @@ public class EnemySpawner : MonoBehaviour
 
     public void SpawnEnemies()
     {
-        TilemapDebug gridCreator = grid.GetComponent<TilemapDebug>();
-        gridArr = grid.GetComponent<TilemapDebug>().getGrid();
+        gridArr = GridGenerator.GetGrid();
 
         int rowLen = gridArr.GetLength(0);
         int colLen = gridArr.GetLength(1);
 
-        // Six enemies per call; if no reachable cell holds 2 the retry loop never ends.
+        // Six enemies per call; if no cell is walkable the retry loop never ends.
         for (int i = 0; i < 6; i++)
         {
             int x;
@@ -30,11 +29,11 @@ public class EnemySpawner : MonoBehaviour
             do
             {
                 // Random.Range on ints excludes the max, so the last row and column are never
-                // picked; the loop runs until it lands on a cell holding 2.
+                // picked; the loop runs until it lands on a walkable cell.
                 x = Random.Range(0, rowLen - 1);
                 y = Random.Range(0, colLen - 1);
-            } while (gridArr[x, y] != 2);
-            Vector2 pos = gridCreator.GridToWord(x, y);
+            } while (gridArr[x, y] != GridState.Walkable);
+            Vector2 pos = GridGenerator.GridToWorld(x, y);
             GameObject enemy = Instantiate(Enemy);
             enemy.transform.position = new Vector3(pos.x, pos.y);
 

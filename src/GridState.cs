@@ -4,6 +4,6 @@ public enum GridState
     /// <summary>
     /// Grid cell blocked by a wall.
     /// </summary>
-    UnWalkable,
+    OBSTRUCTED,
     Walkable
 }

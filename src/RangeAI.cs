@@ -157,7 +157,7 @@ public class RangeAI : MonoBehaviour
             return;
         }
 
-        CommandPattern.MoveCommand cmd = new CommandPattern.CharacterMoveComand(rb, this.gameObject.transform, targetDir * 3 * Time.fixedDeltaTime);
+        CommandPattern.Command cmd = new CommandPattern.CharacterMoveComand(rb, this.gameObject.transform, targetDir * 3 * Time.fixedDeltaTime);
         cmd.Execute();
     }
 
