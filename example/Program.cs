@@ -23,8 +23,11 @@ public static class Game
         ["MainMenu"] = () => Object.FindObjectOfType<Loader>().BackToMainMenu(),
     };
 
+    static int heard;
+
     public static void Start(int seed)
     {
+        heard = 0;
         Engine.Reset();
         UnityEngine.Random.InitState(seed);
         Scenes.Register();
@@ -103,9 +106,9 @@ public static class Game
             s.Append($"  projectile of {p.firingUnitTag} at {(Vector2)p.transform.position}\n");
         foreach (BombUpdate b in Object.FindObjectsOfType<BombUpdate>())
             s.Append($"  bomb at {(Vector2)b.transform.position}\n");
-        foreach ((string clip, float volume) in AudioSource.played)
+        foreach ((string clip, float volume) in AudioSource.played.Skip(heard))
             s.Append($"  sound {clip} at volume {volume:0.00}\n");
-        AudioSource.played.Clear();
+        heard = AudioSource.played.Count;
         AudioSource track = BGSoundScript.Instance?.GetComponentInChildren<Music>().GetComponent<AudioSource>();
         if (track != null && track.isPlaying)
             s.Append($"  music playing at volume {track.volume:0.00}\n");

@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameUtils;
+using Pathfinding;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class LevelTests
+{
+    static void KillEnemies()
+    {
+        foreach (GameCharacter enemy in Play.All<GameCharacter>().Where(c => c.CompareTag("Enemy")))
+            enemy.health = 0;
+        Engine.Frame();
+        Engine.Frame();
+    }
+
+    [Fact]
+    public void PlayBuildsLevel1WithPlayerAndEnemiesAndHandsBackControlsAfterTheTitle()
+    {
+        Game.Start(7);
+        string screen = Game.Command("click Play");
+        Assert.Contains("LevelText: Level 1", screen);
+        Assert.Contains("Player cell (1,1)", screen);
+        Assert.Equal(6, Play.All<EnemyShoot>().Length);
+        Assert.Single(Play.All<RangeAI>());
+        Assert.Single(Play.All<BomberAI>());
+        Assert.Equal(Play.Player, Camera.main.GetComponent<CameraController>().player);
+
+        Game.Command("press d");
+        Game.Command("release d");
+        Engine.Run(2.2f);
+        Assert.Equal(1f, Play.Player.transform.position.x);
+        Assert.True(GameObject.Find("LevelImage").GetComponentInParent<CanvasGroup>().alpha < 1);
+        Game.Command("press d");
+        Engine.Run(0.2f);
+        Assert.True(Play.Player.transform.position.x > 1.5f);
+        Assert.True(Camera.main.transform.position.x > 1.3f);
+    }
+
+    [Fact]
+    public void EveryMazeIsClosedAndItsFreeCellsAllReachable()
+    {
+        foreach (int seed in new[] { 1, 2, 3 })
+        {
+            Play.Level1(seed);
+            GridState[,] grid = GridGenerator.GetGrid();
+            int w = grid.GetLength(0), h = grid.GetLength(1);
+            for (int x = 0; x < w; x++)
+                Assert.True(grid[x, 0] == GridState.OBSTRUCTED && grid[x, h - 1] == GridState.OBSTRUCTED);
+            for (int y = 0; y < h; y++)
+                Assert.True(grid[0, y] == GridState.OBSTRUCTED && grid[w - 1, y] == GridState.OBSTRUCTED);
+            var seen = new HashSet<(int, int)> { (1, 1) };
+            var open = new Queue<(int x, int y)>(seen);
+            while (open.Count > 0)
+            {
+                var (x, y) = open.Dequeue();
+                foreach (var n in new[] { (x + 1, y), (x - 1, y), (x, y + 1), (x, y - 1) })
+                    if (grid[n.Item1, n.Item2] == GridState.Walkable && seen.Add(n))
+                        open.Enqueue(n);
+            }
+            Assert.Equal(grid.Cast<GridState>().Count(s => s == GridState.Walkable), seen.Count);
+            Assert.Equal(grid.Cast<GridState>().Count(s => s == GridState.OBSTRUCTED), Play.All<BoxCollider2D>().Count(c => c.gameObject.layer == LayerMask.NameToLayer("Obstructed")));
+        }
+    }
+
+    [Fact]
+    public void ClearingBothLevelsScoresEachAndEndsInGameCompleted()
+    {
+        Play.Level1();
+        Engine.Run(1.5f); // the title's fade-out ends first
+        KillEnemies();
+        Assert.Contains("sound PlayerDeath", Game.Command("show"));
+        Engine.Run(1.5f);
+        string screen = Game.Command("show");
+        Assert.Contains("LevelText: Level 2", screen);
+        Assert.Contains("ScoreText: Score: 2000", screen);
+        Assert.Equal(17, GridGenerator.GetGrid().GetLength(0));
+        Assert.Equal(new Vector2(1, 1), (Vector2)Play.Player.transform.position);
+        Assert.Equal(6, Play.All<EnemyShoot>().Length);
+
+        GameManager.instance.levelScript.levelTimer = 150;
+        Assert.Equal(1480, GameManager.instance.CompletedLevelScore(2));
+        GameManager.instance.levelScript.levelTimer = 49;
+        KillEnemies();
+        screen = Game.Command("show");
+        Assert.Contains("GameOverText: Game Completed", screen);
+        Assert.Contains("FinalScoreText: Score: 6000", screen);
+        Engine.Run(1.5f);
+        Assert.Null(Object.FindObjectOfType<GridGenerator>());
+    }
+
+    [Fact]
+    public void PlayerDeathShowsGameOverAndPlayAgainStartsAfresh()
+    {
+        Play.Level1();
+        Play.Player.GetComponent<GameCharacter>().health = 0;
+        Engine.Frame();
+        string screen = Game.Command("show");
+        Assert.Contains("GameOverText: Game Over", screen);
+        Assert.Contains("FinalScoreText: Score: 0", screen);
+        Assert.Contains("sound PlayerDeath", screen);
+        Assert.False(Play.Player.activeSelf);
+
+        GameManager old = GameManager.instance;
+        screen = Game.Command("click PlayAgain");
+        Assert.NotSame(old, GameManager.instance);
+        Assert.Contains("LevelText: Level 1", screen);
+        Assert.Contains("HUDScoreText: Score: 0", screen);
+        Assert.Contains("hearts: 3", screen);
+    }
+
+    [Fact]
+    public void BombHurtsOnlyWithin1Point8Units()
+    {
+        Play.Level1();
+        GameCharacter near = Play.All<EnemyShoot>()[0].GetComponent<GameCharacter>(), far = Play.All<EnemyShoot>()[1].GetComponent<GameCharacter>();
+        GameObject bombPrefab = GameManager.instance.level1.GetComponentInChildren<BomberAI>().bomb;
+        foreach (GameCharacter target in new[] { near, far })
+        {
+            float off = target == near ? 1.7f : 1.9f;
+            GameObject bomb = Object.Instantiate(bombPrefab, target.transform.position + new Vector3(off, 0), Quaternion.identity);
+            bomb.GetComponent<BombUpdate>().SetTargetTransform(target.transform);
+        }
+        Engine.Run(1.5f);
+        Assert.Equal(1f, Play.All<BombUpdate>()[0].GetComponent<Renderer>().material.GetFloat("_Pulse"));
+        Engine.Run(1.2f);
+        Assert.Contains(("Explosion", 1f), AudioSource.played);
+        Assert.Equal(-1880, near.health);
+        Assert.Equal(120, far.health);
+    }
+}
