@@ -130,4 +130,58 @@ public class LevelTests
         Assert.Equal(-1880, near.health);
         Assert.Equal(120, far.health);
     }
+    [Fact]
+    public void RangeEnemyShootsOnSightAndOtherwiseChasesAlongTheSeekersPath()
+    {
+        Play.Level1();
+        RangeAI range = Play.All<RangeAI>().Single();
+        Vector2Int open = Play.OpenNeighbour();
+        Play.Place(range, open.x, open.y);
+        bool Shot() => Play.All<ProjectileCollision>().Any(p => p.firingUnitTag == "Enemy" && Vector2.Distance(p.transform.position, range.transform.position) < 0.5f);
+        for (int i = 0; i < 60 && !Shot(); i++)
+            Engine.Frame();
+        Assert.True(Shot());
+
+        Play.Place(range, 11, 7);
+        Engine.Run(0.1f);
+        Path before = null, after = null;
+        Seeker seeker = range.GetComponent<Seeker>();
+        seeker.StartPath(range.transform.position, Play.Player.transform.position, p => before = p);
+        Engine.Run(3);
+        seeker.StartPath(range.transform.position, Play.Player.transform.position, p => after = p);
+        Assert.True(after.vectorPath.Count < before.vectorPath.Count - 2);
+    }
+
+    [Fact]
+    public void SeekerPathsGoThroughFreeCellsOnlyAndFailWhenNoWayIs()
+    {
+        Play.Level1();
+        Seeker seeker = Play.All<Seeker>()[0];
+        Path path = null;
+        seeker.StartPath(new Vector3(1, 1), new Vector3(11, 7), p => path = p);
+        Assert.False(path.error);
+        GridState[,] grid = GridGenerator.GetGrid();
+        for (int i = 1; i < path.vectorPath.Count; i++)
+        {
+            Vector2Int cell = GridGenerator.WorldToGrid(path.vectorPath[i]);
+            Assert.Equal(GridState.Walkable, grid[cell.x, cell.y]);
+            Assert.True(Vector2.Distance(path.vectorPath[i], path.vectorPath[i - 1]) <= 1.01f);
+        }
+        seeker.StartPath(new Vector3(1, 1), new Vector3(0, 0), p => path = p);
+        Assert.True(path.error);
+    }
+
+    [Fact]
+    public void BomberNextToThePlayerPlantsABombThatKillsIt()
+    {
+        Play.Level1();
+        BomberAI bomber = Play.All<BomberAI>().Single();
+        Vector2Int open = Play.OpenNeighbour();
+        Play.Place(bomber, open.x, open.y);
+        Engine.Run(0.1f);
+        Assert.Single(Play.All<BombUpdate>());
+        Engine.Run(2.5f);
+        Assert.Contains(("Explosion", 1f), AudioSource.played);
+        Assert.Contains("GameOverText: Game Over", Game.Command("show"));
+    }
 }
