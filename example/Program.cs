@@ -106,8 +106,8 @@ public static class Game
             s.Append($"  projectile of {p.firingUnitTag} at {(Vector2)p.transform.position}\n");
         foreach (BombUpdate b in Object.FindObjectsOfType<BombUpdate>())
             s.Append($"  bomb at {(Vector2)b.transform.position}\n");
-        foreach ((string clip, float volume) in AudioSource.played.Skip(heard))
-            s.Append($"  sound {clip} at volume {volume:0.00}\n");
+        foreach (var sound in AudioSource.played.Skip(heard).GroupBy(p => p))
+            s.Append($"  sound {sound.Key.clip} at volume {sound.Key.volume:0.00}{(sound.Count() > 1 ? " x" + sound.Count() : "")}\n");
         heard = AudioSource.played.Count;
         AudioSource track = BGSoundScript.Instance?.GetComponentInChildren<Music>().GetComponent<AudioSource>();
         if (track != null && track.isPlaying)

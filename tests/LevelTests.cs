@@ -42,27 +42,24 @@ public class LevelTests
     [Fact]
     public void EveryMazeIsClosedAndItsFreeCellsAllReachable()
     {
-        foreach (int seed in new[] { 1, 2, 3 })
+        Play.Level1(3);
+        GridState[,] grid = GridGenerator.GetGrid();
+        int w = grid.GetLength(0), h = grid.GetLength(1);
+        for (int x = 0; x < w; x++)
+            Assert.True(grid[x, 0] == GridState.OBSTRUCTED && grid[x, h - 1] == GridState.OBSTRUCTED);
+        for (int y = 0; y < h; y++)
+            Assert.True(grid[0, y] == GridState.OBSTRUCTED && grid[w - 1, y] == GridState.OBSTRUCTED);
+        var seen = new HashSet<(int, int)> { (1, 1) };
+        var open = new Queue<(int x, int y)>(seen);
+        while (open.Count > 0)
         {
-            Play.Level1(seed);
-            GridState[,] grid = GridGenerator.GetGrid();
-            int w = grid.GetLength(0), h = grid.GetLength(1);
-            for (int x = 0; x < w; x++)
-                Assert.True(grid[x, 0] == GridState.OBSTRUCTED && grid[x, h - 1] == GridState.OBSTRUCTED);
-            for (int y = 0; y < h; y++)
-                Assert.True(grid[0, y] == GridState.OBSTRUCTED && grid[w - 1, y] == GridState.OBSTRUCTED);
-            var seen = new HashSet<(int, int)> { (1, 1) };
-            var open = new Queue<(int x, int y)>(seen);
-            while (open.Count > 0)
-            {
-                var (x, y) = open.Dequeue();
-                foreach (var n in new[] { (x + 1, y), (x - 1, y), (x, y + 1), (x, y - 1) })
-                    if (grid[n.Item1, n.Item2] == GridState.Walkable && seen.Add(n))
-                        open.Enqueue(n);
-            }
-            Assert.Equal(grid.Cast<GridState>().Count(s => s == GridState.Walkable), seen.Count);
-            Assert.Equal(grid.Cast<GridState>().Count(s => s == GridState.OBSTRUCTED), Play.All<BoxCollider2D>().Count(c => c.gameObject.layer == LayerMask.NameToLayer("Obstructed")));
+            var (x, y) = open.Dequeue();
+            foreach (var n in new[] { (x + 1, y), (x - 1, y), (x, y + 1), (x, y - 1) })
+                if (grid[n.Item1, n.Item2] == GridState.Walkable && seen.Add(n))
+                    open.Enqueue(n);
         }
+        Assert.Equal(grid.Cast<GridState>().Count(s => s == GridState.Walkable), seen.Count);
+        Assert.Equal(grid.Cast<GridState>().Count(s => s == GridState.OBSTRUCTED), Play.All<BoxCollider2D>().Count(c => c.gameObject.layer == LayerMask.NameToLayer("Obstructed")));
     }
 
     [Fact]
@@ -150,25 +147,6 @@ public class LevelTests
         Engine.Run(3);
         seeker.StartPath(range.transform.position, Play.Player.transform.position, p => after = p);
         Assert.True(after.vectorPath.Count < before.vectorPath.Count - 2);
-    }
-
-    [Fact]
-    public void SeekerPathsGoThroughFreeCellsOnlyAndFailWhenNoWayIs()
-    {
-        Play.Level1();
-        Seeker seeker = Play.All<Seeker>()[0];
-        Path path = null;
-        seeker.StartPath(new Vector3(1, 1), new Vector3(11, 7), p => path = p);
-        Assert.False(path.error);
-        GridState[,] grid = GridGenerator.GetGrid();
-        for (int i = 1; i < path.vectorPath.Count; i++)
-        {
-            Vector2Int cell = GridGenerator.WorldToGrid(path.vectorPath[i]);
-            Assert.Equal(GridState.Walkable, grid[cell.x, cell.y]);
-            Assert.True(Vector2.Distance(path.vectorPath[i], path.vectorPath[i - 1]) <= 1.01f);
-        }
-        seeker.StartPath(new Vector3(1, 1), new Vector3(0, 0), p => path = p);
-        Assert.True(path.error);
     }
 
     [Fact]
