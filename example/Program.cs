@@ -28,6 +28,7 @@ public static class Game
     public static void Start(int seed)
     {
         heard = 0;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Engine.Reset();
         UnityEngine.Random.InitState(seed);
         Scenes.Register();

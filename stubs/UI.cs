@@ -45,13 +45,11 @@ namespace UnityEngine.InputSystem
         internal static readonly List<InputAction> enabled = new List<InputAction>();
         readonly string path;
         readonly bool onPress, onRelease;
-        public readonly string name;
         public event Action<CallbackContext> performed;
 
         /// <param name="path">The bound control, e.g. "&lt;Keyboard&gt;/w".</param>
         public InputAction(string name, string path, bool onPress = true, bool onRelease = false)
         {
-            this.name = name;
             this.path = path;
             this.onPress = onPress;
             this.onRelease = onRelease;

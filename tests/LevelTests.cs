@@ -37,6 +37,11 @@ public class LevelTests
         Engine.Run(0.2f);
         Assert.True(Play.Player.transform.position.x > 1.5f);
         Assert.True(Camera.main.transform.position.x > 1.3f);
+
+        Assert.All(Play.All<EnemyShoot>(), t => Assert.Equal(GridState.Walkable, GridGenerator.GetGrid()[(int)t.transform.position.x, (int)t.transform.position.y]));
+        int shots = AudioSource.played.Count(p => p.clip == "bullet");
+        Engine.Run(1);
+        Assert.True(AudioSource.played.Count(p => p.clip == "bullet") >= shots + 6);
     }
 
     [Fact]
