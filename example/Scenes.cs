@@ -24,18 +24,18 @@ public static class Scenes
         return g;
     }
 
-    static T Box<T>(GameObject g, float size, bool trigger = false) where T : Component, new()
+    static void Box(GameObject g, float size, bool trigger = false)
     {
         BoxCollider2D box = g.AddComponent<BoxCollider2D>();
         box.size = new Vector2(size, size);
         box.isTrigger = trigger;
-        return g.AddComponent<T>();
     }
 
     static GameObject Projectile(string name)
     {
         GameObject p = Sprite(name);
-        Box<Projectile>(p, 0.2f, true);
+        Box(p, 0.2f, true);
+        p.AddComponent<Projectile>();
         p.AddComponent<ProjectileCollision>().damage = 40;
         return Engine.MakePrefab(p);
     }
@@ -45,7 +45,8 @@ public static class Scenes
     {
         GameObject e = Sprite(name, level, "Enemy");
         e.transform.localPosition = new Vector3(x, y);
-        Box<Rigidbody2D>(e, 0.8f).drag = 5;
+        Box(e, 0.8f);
+        e.AddComponent<Rigidbody2D>().drag = 5;
         e.AddComponent<Seeker>();
         e.AddComponent<GameCharacter>();
         return e;
@@ -73,12 +74,13 @@ public static class Scenes
 
         GameObject wall = Sprite("Wall");
         wall.layer = LayerMask.NameToLayer("Obstructed");
-        Box<Transform>(wall, 1);
+        Box(wall, 1);
         Engine.MakePrefab(wall);
 
         GameObject enemyProjectile = Projectile("EnemyProjectile");
         GameObject turret = Sprite("Turret", null, "Enemy");
-        EnemyShoot shoot = Box<EnemyShoot>(turret, 0.8f);
+        Box(turret, 0.8f);
+        EnemyShoot shoot = turret.AddComponent<EnemyShoot>();
         (shoot.projectile, shoot.attackSpeed) = (enemyProjectile, 0.3f);
         turret.AddComponent<GameCharacter>();
         Engine.MakePrefab(turret);
@@ -88,7 +90,8 @@ public static class Scenes
         Engine.MakePrefab(bomb);
 
         GameObject player = Sprite("Player", null, "Player");
-        Box<Rigidbody2D>(player, 0.8f);
+        Box(player, 0.8f);
+        player.AddComponent<Rigidbody2D>();
         player.AddComponent<Animator>();
         CharacterMovement movement = player.AddComponent<CharacterMovement>();
         (movement.movementSpeed, movement.distanceBetweenImages) = (4, 0.3f);
