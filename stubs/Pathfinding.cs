@@ -17,7 +17,7 @@ namespace Pathfinding
     public class Seeker : MonoBehaviour
     {
         public string[] obstacleLayers = { "Obstructed" };
-        public int maxNodes = 10000;
+        const int maxNodes = 10000; // the search's bound where no walls close the way
 
         // The search ends within the call, so the seeker is always done.
         public bool IsDone() => true;

@@ -132,6 +132,7 @@ public class LevelTests
         Assert.Equal(-1880, near.health);
         Assert.Equal(120, far.health);
     }
+
     [Fact]
     public void RangeEnemyShootsOnSightAndOtherwiseChasesAlongTheSeekersPath()
     {
