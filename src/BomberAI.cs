@@ -156,8 +156,7 @@ public class BomberAI : MonoBehaviour
 
     void Patrolling()
     {
-        PlayerInRange();
-        if (PlayerInLineOfSight())
+        if (PlayerInRange() && PlayerInLineOfSight())
         {
             state = AIState.Provoked;
             Provoked();
@@ -190,6 +189,7 @@ public class BomberAI : MonoBehaviour
 
         if (!PlayerInRange())
         {
+            path = null;
             ResetPatrolTimer();
             state = AIState.Idle;
             return;
@@ -317,6 +317,9 @@ public class BomberAI : MonoBehaviour
     {
         // Cleared on error too, so Provoked can issue another request.
         pathInCreation = false;
+        // A path that arrives once the bomb is planted is dropped, so the enemy stays put.
+        if (state == AIState.Explode)
+            return;
         if (!p.error)
         {
             path = p;

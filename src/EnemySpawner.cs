@@ -28,10 +28,10 @@ public class EnemySpawner : MonoBehaviour
             int y;
             do
             {
-                // Random.Range on ints excludes the max, so the last row and column are never
-                // picked; the loop runs until it lands on a walkable cell.
-                x = Random.Range(0, rowLen - 1);
-                y = Random.Range(0, colLen - 1);
+                // Random.Range on ints excludes the max, so every row and column can be picked;
+                // the loop runs until it lands on a walkable cell.
+                x = Random.Range(0, rowLen);
+                y = Random.Range(0, colLen);
             } while (gridArr[x, y] != GridState.Walkable);
             Vector2 pos = GridGenerator.GridToWorld(x, y);
             GameObject enemy = Instantiate(Enemy);

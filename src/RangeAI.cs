@@ -98,8 +98,7 @@ public class RangeAI : MonoBehaviour
 
         // Patrol target selection indexes neighbour cells without bounds checks, so the enemy must
         // not be on the grid edge.
-        PlayerInRange();
-        if (PlayerInLineOfSight())
+        if (PlayerInRange() && PlayerInLineOfSight())
         {
             state = AIState.Provoked;
             Provoked();
@@ -142,8 +141,7 @@ public class RangeAI : MonoBehaviour
 
     void Patrolling()
     {
-        PlayerInRange();
-        if (PlayerInLineOfSight())
+        if (PlayerInRange() && PlayerInLineOfSight())
         {
             state = AIState.Provoked;
             Provoked();
@@ -176,6 +174,7 @@ public class RangeAI : MonoBehaviour
 
         if (!PlayerInRange())
         {
+            path = null;
             ResetPatrolTimer();
             state = AIState.Idle;
             return;

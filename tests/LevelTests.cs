@@ -16,6 +16,14 @@ public class LevelTests
         Engine.Frame();
     }
 
+    // Takes the other enemies out of the way.
+    static void LeaveOnly(Component enemy)
+    {
+        foreach (GameCharacter other in Play.All<GameCharacter>().Where(c => c.CompareTag("Enemy") && c.gameObject != enemy.gameObject))
+            Object.Destroy(other.gameObject);
+        Engine.Frame();
+    }
+
     [Fact]
     public void PlayBuildsLevel1WithPlayerAndEnemiesAndHandsBackControlsAfterTheTitle()
     {
@@ -134,16 +142,28 @@ public class LevelTests
     }
 
     [Fact]
-    public void RangeEnemyShootsOnSightAndOtherwiseChasesAlongTheSeekersPath()
+    public void RangeEnemyShootsOnSightWithinItsRangeAndOtherwiseChasesAlongTheSeekersPath()
     {
         Play.Level1();
         RangeAI range = Play.All<RangeAI>().Single();
+        LeaveOnly(range);
         Vector2Int open = Play.OpenNeighbour();
         Play.Place(range, open.x, open.y);
         bool Shot() => Play.All<ProjectileCollision>().Any(p => p.firingUnitTag == "Enemy" && Vector2.Distance(p.transform.position, range.transform.position) < 0.5f);
-        for (int i = 0; i < 60 && !Shot(); i++)
-            Engine.Frame();
-        Assert.True(Shot());
+        bool ShotWithin60Frames()
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                Engine.Frame();
+                if (Shot())
+                    return true;
+            }
+            return false;
+        }
+        range.provokeRange = 0.5f;
+        Assert.False(ShotWithin60Frames());
+        range.provokeRange = 30;
+        Assert.True(ShotWithin60Frames());
 
         Play.Place(range, 11, 7);
         Engine.Run(0.1f);
@@ -153,6 +173,26 @@ public class LevelTests
         Engine.Run(3);
         seeker.StartPath(range.transform.position, Play.Player.transform.position, p => after = p);
         Assert.True(after.vectorPath.Count < before.vectorPath.Count - 2);
+    }
+
+    [Fact]
+    public void BomberThatLostThePlayerChasesHimAgainWhenHeComesBack()
+    {
+        Play.Level1();
+        BomberAI bomber = Play.All<BomberAI>().Single();
+        LeaveOnly(bomber);
+        bomber.explodeRange = 0;
+        Vector2Int open = Play.OpenNeighbour();
+        Vector2 start = new Vector2(1, 1), twoCellsOn = start + new Vector2(open.x - 1, open.y - 1) * 2;
+        bomber.transform.position = twoCellsOn;
+        Engine.Run(1.04f); // stopped by the player, just after a fresh path to him
+        Play.Player.transform.position = twoCellsOn;
+        Engine.Run(0.36f); // reaches the path's end, provoked
+        Play.Place(Play.Player.transform, 11, 7); // out of range: its path updates stop
+        Engine.Run(0.6f);
+        Play.Player.transform.position = twoCellsOn; // back in sight and range
+        Engine.Run(1);
+        Assert.True(Vector2.Distance(bomber.transform.position, start) > 0.6f);
     }
 
     [Fact]
