@@ -152,13 +152,9 @@ public class LevelTests
         bool Shot() => Play.All<ProjectileCollision>().Any(p => p.firingUnitTag == "Enemy" && Vector2.Distance(p.transform.position, range.transform.position) < 0.5f);
         bool ShotWithin60Frames()
         {
-            for (int i = 0; i < 60; i++)
-            {
+            for (int i = 0; i < 60 && !Shot(); i++)
                 Engine.Frame();
-                if (Shot())
-                    return true;
-            }
-            return false;
+            return Shot();
         }
         range.provokeRange = 0.5f;
         Assert.False(ShotWithin60Frames());
