@@ -273,11 +273,11 @@ public class BomberAI : MonoBehaviour
 
         // The force is scaled by deltaTime, which equals the fixed step here: e.g. 800 × 0.02 = 16
         // per step.
-        Vector2 force = ((Vector2)((Vector2)path.vectorPath[currentWaypoint] - rb.position).normalized * moveSpeed * Time.deltaTime);
+        Vector2 force = ((Vector2)path.vectorPath[currentWaypoint] - rb.position).normalized * moveSpeed * Time.deltaTime;
         rb.AddForce(force);
         // Check if we are close enough to the next waypoint
         // If we are, proceed to follow the next waypoint
-        if (Vector2.Distance(rb.position, (Vector2)path.vectorPath[currentWaypoint]) < nextWaypointThreshold)
+        if (Vector2.Distance(rb.position, path.vectorPath[currentWaypoint]) < nextWaypointThreshold)
         {
             currentWaypoint++;
         }

@@ -194,7 +194,7 @@ public class RangeAI : MonoBehaviour
         attackTimer -= Time.deltaTime;
         if (attackTimer <= 0 && playerTransform != null)
         {
-            Vector2 dir = ((Vector2)(playerTransform.position - this.gameObject.transform.position).normalized);
+            Vector2 dir = (playerTransform.position - this.gameObject.transform.position).normalized;
             // The projectile travels at speed 8 and carries this enemy's tag.
             new CommandPattern.ShootCommand(this.gameObject.transform, dir, 8, projectile, this.gameObject.tag).Execute();
             attackTimer = attackTime;
@@ -243,11 +243,11 @@ public class RangeAI : MonoBehaviour
 
         // The force is scaled by the physics step: e.g. 3 × 0.02 = 0.06 per step with the default
         // moveSpeed.
-        Vector2 force = ((Vector2)((Vector2)path.vectorPath[currentWaypoint] - rb.position).normalized * moveSpeed * Time.deltaTime);
+        Vector2 force = ((Vector2)path.vectorPath[currentWaypoint] - rb.position).normalized * moveSpeed * Time.deltaTime;
         rb.AddForce(force);
         // Check if we are close enough to the next waypoint
         // If we are, proceed to follow the next waypoint
-        if (Vector2.Distance(rb.position, (Vector2)path.vectorPath[currentWaypoint]) < nextWaypointThreshold)
+        if (Vector2.Distance(rb.position, path.vectorPath[currentWaypoint]) < nextWaypointThreshold)
         {
             currentWaypoint++;
         }
